@@ -103,7 +103,7 @@ public class JobTests {
 			Play.just();
 		}
 		Play.until(() => Play.shows("e_sgn_topping"));
-		Play.land();
+		Play.just();
 		Host.wait(1);
 		Assert.Contains("play jgl_clear on track 1", Play.said());
 		Assert.Equal(new[] { 1, 0, 1 }, new[] { 10, 11, 12 }.Select(p_game.getRecord));
@@ -224,7 +224,7 @@ public class JobTests {
 		Play.menu(false);
 		string said = Play.said();
 		Assert.Contains("banner ad removed\ninterstitial ad shown", said);
-		Assert.Matches("HandleInterstitialClosed[^$]*banner ad shown", said.Substring(said.IndexOf("interstitial ad shown")));
+		Assert.Matches("(?s)HandleInterstitialClosed.*banner ad shown", said.Substring(said.IndexOf("interstitial ad shown")));
 	}
 
 	[Fact]
