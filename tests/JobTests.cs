@@ -119,15 +119,13 @@ public class JobTests {
 
 	[Fact]
 	public void hopping () {
-		Play.menu();
-		Host.tap(240, 510);
-		Host.wait(3);
-		Host.tap(240, 400);
-		while (p_game.getRecord(p_game.DATA_HIHOP) == 50) {
+		Play.hop();
+		for (int i = 0; i < 10 && p_game.getRecord(p_game.DATA_HIHOP) == 50; i++) {
 			Play.until(() => Play.sink() < 100, 30);
 			Play.until(() => Play.sink() > 270);
 			Host.tap(240, 400);
 		}
+		Assert.True(p_game.getRecord(p_game.DATA_HIHOP) > 50);
 		Assert.Contains("play se_topping on track 2", Play.said());
 		Play.until(() => Play.shows("e_sgn_gameover"), 30);
 		Assert.Contains("play se_gameover on track 1", Play.said());

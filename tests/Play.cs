@@ -115,6 +115,14 @@ public class Play {
 		return y("i_flypan0") - y("i_lin_dead");
 	}
 
+	// From a new start, plays hopping and launches the ham.
+	public static void hop () {
+		menu();
+		Host.tap(240, 510);
+		Host.wait(3);
+		Host.tap(240, 400);
+	}
+
 	public static void menu (bool clean = true) {
 		start(clean);
 		Host.wait(2);

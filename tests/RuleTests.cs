@@ -84,10 +84,7 @@ public class RuleTests {
 
 	[Fact]
 	public void hopsAreWeakOrMissedByTheirTiming () {
-		Play.menu();
-		Host.tap(240, 510);
-		Host.wait(3);
-		Host.tap(240, 400);
+		Play.hop();
 		Play.until(() => Play.sink() < 100);
 		Play.until(() => Play.sink() > 120);
 		Play.said();
@@ -106,10 +103,7 @@ public class RuleTests {
 		Assert.Contains("play se_btn_cancel on track 2", Play.said());
 		Play.until(() => Play.shows("e_sgn_gameover"));
 		// No tap at all lets the pan sink to the dead line.
-		Play.menu();
-		Host.tap(240, 510);
-		Host.wait(3);
-		Host.tap(240, 400);
+		Play.hop();
 		Play.until(() => Play.shows("e_sgn_gameover"));
 		string said = Play.said();
 		Assert.Contains("play se_gameover on track 1", said);
