@@ -76,6 +76,7 @@ public class Play {
 		GUI.Draw d = GUI.draws.FirstOrDefault(d => d.texture == texture);
 		return d == null ? float.NaN : d.rect.x + d.rect.width / 2;
 	}
+
 	public static float y (string texture) {
 		GUI.Draw d = GUI.draws.FirstOrDefault(d => d.texture == texture);
 		return d == null ? float.NaN : d.rect.y + d.rect.height / 2;
@@ -94,6 +95,7 @@ public class Play {
 		Host.tap(240, 400);
 	}
 
+	// While the tower's top stands at the centre: a just fit, a landing, a slip off and a fall off.
 	public static void just () {
 		throwWhen(d => d < 3);
 	}
