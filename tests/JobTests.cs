@@ -49,6 +49,7 @@ public class JobTests {
 		Assert.Contains("play bgm_endless on track 0, looping", said);
 		Assert.Contains("play se_bestjump on track 1", said);
 		Assert.Contains("play se_on on track 1", said);
+		Assert.Contains("vibrate", said);
 		Assert.Equal(1, Play.number("i_num_l", 11, 30, 0, 300));
 		Assert.Equal(2, Play.number("i_num_l", 11, 30, 300));
 		for (int life = 1; life >= 0; life--) {
