@@ -63,6 +63,10 @@ public class GoogleAdScript : MonoBehaviour
     private void RequestInterstitial()
     {
         string adUnitId = "ca-app-pub-XXXXXXXXXXXXXXXX/INTERSTITIAL_AD_UNIT_ID";
+        if (interstitial != null)
+        {
+            interstitial.Destroy();
+        }
         // Initialize an InterstitialAd.
         interstitial = new InterstitialAd(adUnitId);
         // Register for ad events.

@@ -120,5 +120,9 @@ namespace GoogleMobileAds.Api {
 			Console.WriteLine("interstitial ad shown");
 			openedAndClosed();
 		}
+
+		public void Destroy () {
+			m_isLoaded = false;
+		}
 	}
 }
