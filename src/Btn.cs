@@ -60,7 +60,7 @@ public class Btn
 
         // An id of -1 gives a full 480 by 800 touch area; if the image is null, m_w and m_h stay
         // 0.
-        if (texId == -1)
+        if (texId == INVISIBLE)
         {
             m_w = 480;
             m_h = 800;
@@ -141,7 +141,7 @@ public class Btn
                         p_game.OpenURL();
                         break;
                     case Btn.BA_APPEND:
-                        p_game.changeScene(999);
+                        p_game.changeScene(p_game.SCENE_APPEND);
                         break;
                 }
             }
@@ -150,7 +150,7 @@ public class Btn
         {
             // A press takes the lock and restarts the counter and the scale. update() returns true
             // only on this tick, not when the action fires later.
-            if (m_isExec || p_game.isTouchEventCenter(1, x, y, w, h))
+            if (m_isExec || p_game.isTouchEventCenter(p_game.TOUCH_TRIGGER, x, y, w, h))
             {
                 s_lockBtn = this.m_btnId;
                 m_updateCnt = 0;

@@ -426,7 +426,7 @@ public class p_game : MonoBehaviour {
 	//--------------------------------------------------
 	static void init_logo() {
 		texImg = new Texture[1];
-		loadTexture(0, "i_bg_logo");
+		loadTexture(TEX_BG, "i_bg_logo");
 
 		string[] a = {"se_hmlogo"};
 		SoundManager.getInstance().Init(null, a, false);
@@ -434,7 +434,7 @@ public class p_game : MonoBehaviour {
 		s_updateCnt = 0f;
 
 		int n = getRecord(DATA_ADDCNT);
-		if(n % 5 == 0 && getRecord(0) != 0){
+		if(n % 5 == 0 && getRecord(DATA_FASTLOAD) != 0){
 			isRequestInterstitial = true;
 		}
 		GoogleAdScript.isRequestBanner = true;
@@ -455,7 +455,7 @@ public class p_game : MonoBehaviour {
 	
 	static void paint_logo() {
 		fillRect(-Util.devOffsetX, 0, SCR_W+Util.devOffsetX*2, SCR_H, 0xFFFFFF, 1f);
-		drawTexture(0, 240, 400, 0, 1f, 1f);
+		drawTexture(TEX_BG, 240, 400, A_CENTER, 1f, 1f);
 	}
 	
 	//--------------------------------------------------
@@ -466,20 +466,20 @@ public class p_game : MonoBehaviour {
 	}
 	
 	static void reloadLangTextures () {
-		loadTexture(9, "j_btn_yes");
-		loadTexture(10, "j_btn_no");
-		loadTexture(11, "j_ask_end");
-		loadTexture(12, "j_ask_endplay");
-		loadTexture(15, "j_wnd_help");
+		loadTexture(TEX_BTN_YES, "j_btn_yes");
+		loadTexture(TEX_BTN_NO, "j_btn_no");
+		loadTexture(TEX_ASK_ENDAPP, "j_ask_end");
+		loadTexture(TEX_ASK_ENDPLAY, "j_ask_endplay");
+		loadTexture(TEX_WND_HELP, "j_wnd_help");
 		
-		loadTexture(1, "j_title");
-		loadTexture(2, "j_btn_endless");
+		loadTexture(TEX_TITLE, "j_title");
+		loadTexture(TEX_BTN_START, "j_btn_endless");
 		loadTexture(TEX_SGN_READY,"j_sgn_ready");
 		loadTexture(TEX_SGN_START,"j_sgn_go");
 		loadTexture(TEX_SGN_GAMEOVER,"j_sgn_gameover");
-		loadTexture(14, "j_btn_hopping");
+		loadTexture(TEX_BTN_HOPPING, "j_btn_hopping");
 
-		loadTexture(36, "j_btn_challenge");
+		loadTexture(TEX_BTN_SLCTLV, "j_btn_challenge");
 		loadTexture(TEX_SGN_CLEAR,"j_sgn_clear");
 		loadTexture(TEX_SGN_SS,"j_sgn_stageselect");
 		loadTexture(TEX_SGN_HOPPING,"j_hhm");
@@ -488,7 +488,7 @@ public class p_game : MonoBehaviour {
 		loadTexture(TEX_SGN_JUST,"j_sgn_just");
 		loadTexture(TEX_SGN_RANK,"j_sgn_towerrank");
 		loadTexture(TEX_ANM_RANK,"j_sgn_rank");
-		loadTexture(22,"j_sgn_topping");
+		loadTexture(TEX_SGN_TOPPING,"j_sgn_topping");
 		loadTexture(TEX_SGN_BONUS,"j_sgn_bonus");
 	}
 
@@ -575,20 +575,20 @@ public class p_game : MonoBehaviour {
 		reloadLangTextures();
 		
 		s_btn = new Btn[BTN_NUM];
-		s_btn[BTN_MORE] =  new Btn(TEX_BTN_MORE,  6, MORE_X, MORE_Y+Util.FIT_Y, 3, 0);
-		s_btn[BTN_HELP] =  new Btn(    TEX_BTN_HELP,  5, HELP_X, HELP_Y+Util.FIT_Y, 1, WND_HELP);
-		s_btn[BTN_EXIT] =  new Btn( TEX_BTN_ENDAPP,  4, EXIT_X, EXIT_Y+Util.FIT_Y, 1, WND_ENDAPP);
-		s_btn[BTN_BACK] =  new Btn( TEX_BTN_BACK,  3, BACK_X-40, BACK_Y+Util.FIT_Y, 0, SCENE_MENU);
-		s_btn[BTN_START] =  new Btn( TEX_BTN_START, 8, START_X, START_Y,   0, SCENE_PLAY);
-		s_btn[BTN_SLCTLV] =  new Btn( TEX_BTN_SLCTLV, 8, START_X, ASK_Y,   0, SCENE_SLCTLV);
-		s_btn[BTN_HOPPING] =  new Btn( TEX_BTN_HOPPING, 8, START_X, SCENE_PLAY,   0, SCENE_PLAY);
-		s_btn[BTN_PLAY] =  new Btn( TEX_BTN_PLAY, 8, START_X, BACK_Y+Util.FIT_Y,   0, SCENE_PLAY);
-		s_btn[BTN_LANG] =  new Btn( TEX_BTN_LANG_E, 7, LANG_X, LANG_Y+Util.FIT_Y,   2, -1);
+		s_btn[BTN_MORE] =  new Btn(TEX_BTN_MORE,  SE_BTN_HM, MORE_X, MORE_Y+Util.FIT_Y, Btn.BA_WEBTO, 0);
+		s_btn[BTN_HELP] =  new Btn(    TEX_BTN_HELP,  SE_BTN_HELP, HELP_X, HELP_Y+Util.FIT_Y, Btn.BA_OPENWINDOW, WND_HELP);
+		s_btn[BTN_EXIT] =  new Btn( TEX_BTN_ENDAPP,  SE_BTN_END, EXIT_X, EXIT_Y+Util.FIT_Y, Btn.BA_OPENWINDOW, WND_ENDAPP);
+		s_btn[BTN_BACK] =  new Btn( TEX_BTN_BACK,  SE_BTN_CANCEL, BACK_X-40, BACK_Y+Util.FIT_Y, Btn.BA_CHANGESCENE, SCENE_MENU);
+		s_btn[BTN_START] =  new Btn( TEX_BTN_START, SE_BTN_OK, START_X, START_Y,   Btn.BA_CHANGESCENE, SCENE_PLAY);
+		s_btn[BTN_SLCTLV] =  new Btn( TEX_BTN_SLCTLV, SE_BTN_OK, START_X, ASK_Y,   Btn.BA_CHANGESCENE, SCENE_SLCTLV);
+		s_btn[BTN_HOPPING] =  new Btn( TEX_BTN_HOPPING, SE_BTN_OK, START_X, SCENE_PLAY,   Btn.BA_CHANGESCENE, SCENE_PLAY);
+		s_btn[BTN_PLAY] =  new Btn( TEX_BTN_PLAY, SE_BTN_OK, START_X, BACK_Y+Util.FIT_Y,   Btn.BA_CHANGESCENE, SCENE_PLAY);
+		s_btn[BTN_LANG] =  new Btn( TEX_BTN_LANG_E, SE_BTN_LANG, LANG_X, LANG_Y+Util.FIT_Y,   Btn.BA_SWITCH, -1);
 		s_btn[BTN_LANG].m_isSwitchOn = (getRecord (DATA_LANG) != 0);
-		s_btn[BTN_VIB] =  new Btn( TEX_BTN_VIB_OFF, 8, VIB_X, VIB_Y+Util.FIT_Y,   2, -1);
+		s_btn[BTN_VIB] =  new Btn( TEX_BTN_VIB_OFF, SE_BTN_OK, VIB_X, VIB_Y+Util.FIT_Y,   Btn.BA_SWITCH, -1);
 		s_btn[BTN_VIB].m_isSwitchOn = (getRecord (DATA_VIB) != 0);
-		s_btn[BTN_YES] =  new Btn( TEX_BTN_YES, 8, YES_X, YESNO_Y,   4, SCENE_APPEND);
-		s_btn[BTN_NO] =  new Btn( TEX_BTN_NO, 3, NO_X, YESNO_Y,   1, 0);
+		s_btn[BTN_YES] =  new Btn( TEX_BTN_YES, SE_BTN_OK, YES_X, YESNO_Y,   Btn.BA_APPEND, SCENE_APPEND);
+		s_btn[BTN_NO] =  new Btn( TEX_BTN_NO, SE_BTN_CANCEL, NO_X, YESNO_Y,   Btn.BA_OPENWINDOW, 0);
 		
 		for (int i = 0; i < BTN_NUM; i++) {
 			if (s_btn[i] != null) {
@@ -645,11 +645,11 @@ public class p_game : MonoBehaviour {
 		}
 		switch (window) {
 		case WND_ENDAPP:
-			s_btn[BTN_YES].m_action = 4;
+			s_btn[BTN_YES].m_action = Btn.BA_APPEND;
 			s_btn[BTN_YES].m_prm = SCENE_APPEND;
 			break;
 		case WND_ENDPLAY:
-			s_btn[BTN_YES].m_action = 0;
+			s_btn[BTN_YES].m_action = Btn.BA_CHANGESCENE;
 			s_btn[BTN_YES].m_prm = SCENE_MENU;
 			break;
 		case WND_HELP:
@@ -2146,7 +2146,7 @@ public class p_game : MonoBehaviour {
 		drawTexture(TEX_BG_AMI,SCR_W/2,(int)(SCR_H+cameraY)%(1428),A_CENTER_BOTTOM,1f,1f);
 		drawTexture(TEX_BG_AMI,SCR_W/2,(int)(324+cameraY)%(1428),A_CENTER_BOTTOM,1f,1f);
 		drawTexture(TEX_BG_AMI,SCR_W/2,(int)(-152+cameraY)%(1428),A_CENTER_BOTTOM,1f,1f);
-		drawBg(2);
+		drawBg(BG_PLAY);
 		
 		int n = lstObj.Count;
 		for(int i=0;i<n;i++){
