@@ -1327,7 +1327,7 @@ public class p_game : MonoBehaviour {
 	}
 	
 	static private void init_play() {
-		flypan = new Vector2(240,570);
+		flypan = new Vector2(ADDBLK_X,ADDBLK_Y);
 		lstTower = new List<Blk>();
 		lstObj = new List<Obj>();
 		isLast = false;
@@ -1348,19 +1348,19 @@ public class p_game : MonoBehaviour {
 		isJglTiket = true;
 		if(mode == MODE_HOPPING){
 			justDrawCnt = -1f;
-			hopHight = 475;
+			hopHight = LANDING_Y;
 			hopInput =0;
 			hopHilineY = num2hgt(getRecord(DATA_HIHOP)); 
 		}
 	}
 	
 	private static int hgt2num(float hamY){
-		int n  = (int)((475f-hamY)/36f);
+		int n  = (int)((LANDING_Y-hamY)/BLK_H);
 		if(n<0) n = 0;
 		return n;
 	}
 	private static int num2hgt(int num){
-		int ret = LANDING_Y-(num*36);
+		int ret = LANDING_Y-(num*BLK_H);
 		return ret;
 	}
 	
@@ -1396,7 +1396,7 @@ public class p_game : MonoBehaviour {
 			if(isTouchEventCenter(TOUCH_TRIGGER,SCR_W/2,SCR_H/2,SCR_W,SCR_H)){
 				playCnt = 0;
 				playState = PS_THROW;
-				hopPow = (HOP_START + flypan.y-450);
+				hopPow = (HOP_START + flypan.y-HOPMAX_Y);
 				jumpPow = hopPow ;
 				hopInput = 0;
 				crtBlk.m_isOnThePan = false;
@@ -1407,8 +1407,8 @@ public class p_game : MonoBehaviour {
 			jumpPow -= JUMP_GRAVITY * gameDeltaTime();
 			
 			flypan.y = crtBlk.m_pos.y;
-			if(flypan.y < 450){
-				flypan.y = 450;
+			if(flypan.y < HOPMAX_Y){
+				flypan.y = HOPMAX_Y;
 			}
 			
 			if(hopHight > crtBlk.m_pos.y){
@@ -1436,7 +1436,7 @@ public class p_game : MonoBehaviour {
 				}
 				
 				if(crtBlk.m_pos.y >= flypan.y){
-					crtBlk.m_pos.y = flypan.y = 450;
+					crtBlk.m_pos.y = flypan.y = HOPMAX_Y;
 					if(hopInput == -1){
 						playState = PS_GAMEOVER;
 						hopMiss();
@@ -1467,7 +1467,7 @@ public class p_game : MonoBehaviour {
 			if(hopInput == 0 && 
 			   isTouchEventCenter(TOUCH_TRIGGER,SCR_W/2,SCR_H/2,SCR_W,SCR_H)){
 				playCnt = 0;
-				float fp = flypan.y-450;
+				float fp = flypan.y-HOPMAX_Y;
 				Debug.Log("nowPow:"+fp);
 				if(fp < 120f){
 					fp *= 0.8f;
@@ -1496,8 +1496,8 @@ public class p_game : MonoBehaviour {
 					hopInput = 0;
 					crtBlk.m_isOnThePan = false;
 				}
-			}else if(hopInput < 1 && flypan.y > 760){
-				flypan.y = crtBlk.m_pos.y = 760;
+			}else if(hopInput < 1 && flypan.y > DEAD_Y){
+				flypan.y = crtBlk.m_pos.y = DEAD_Y;
 				playState = PS_GAMEOVER;
 				hopInput = -1;
 				hopMiss();
@@ -1588,7 +1588,7 @@ public class p_game : MonoBehaviour {
 		case PS_ADDBLK:
 			crtBlk = null;
 			cameraY = gotoY ;
-			flypan.y = 570 - gotoY;
+			flypan.y = ADDBLK_Y - gotoY;
 			playCnt = 0;
 			jumpPow = 0;
 			playState = PS_FREE;
@@ -1602,7 +1602,7 @@ public class p_game : MonoBehaviour {
             float n = 0.3f;
 			float m = 3.5f;
 			flypanTime += gameDeltaTime();
-			flypan.x = 240 + (n * Mathf.Sin(flypanTime*m) * SCR_W);
+			flypan.x = ADDBLK_X + (n * Mathf.Sin(flypanTime*m) * SCR_W);
 			crtBlk.m_pos.x = flypan.x;
 			if(!isLast){
 				int x = crtBlk.getToastLv();
@@ -1629,7 +1629,7 @@ public class p_game : MonoBehaviour {
 						jumpPow = JUMP_START;
 					}
 					crtBlk.m_isOnThePan = false;
-					if(Util.dist(240,(int)flypan.x) < 5 && !isLast && crtBlk.m_toast < 6){
+					if(Util.dist(ADDBLK_X,(int)flypan.x) < 5 && !isLast && crtBlk.m_toast < 6){
 						crtBlk.m_isBestJump = true;
 						jumpPow *= 1.2f;
 						if(!isLast){
@@ -1693,7 +1693,7 @@ public class p_game : MonoBehaviour {
 					crtBlk.m_offX = topBrkOffX;
 					lstTower.Add(crtBlk);
 
-					gotoY  = towerH()-(36*4);
+					gotoY  = towerH()-(BLK_H*4);
 					if(gotoY <= 0){
 						gotoY = 0;
 					}
@@ -1949,7 +1949,7 @@ public class p_game : MonoBehaviour {
 		if( lstTower != null && mode == MODE_CHALLENGE &&
 		   CLEAR_NUM[lv,0] <= lstTower.Count){
 			isLast = true;
-			flypan.x = 240;
+			flypan.x = ADDBLK_X;
 			flypan.y = landingY()-180;
 			flypanA = 0;
 			crtBlk = new Blk(flypan);
@@ -1990,7 +1990,7 @@ public class p_game : MonoBehaviour {
 	}
 	
 	static int towerH() {
-		return lstTower.Count * 36;
+		return lstTower.Count * BLK_H;
 	}
 
 	static void updateTower () {
@@ -2062,16 +2062,16 @@ public class p_game : MonoBehaviour {
 			obj.update();
 			
 			int lyBase = (mode == MODE_HOPPING) ? (int)hopHight : landingY();
-			if((obj.m_type==5 && obj.m_pos.x<-200) ||
-			   (obj.m_type==6 && obj.m_pos.x>440+240) ||
+			if((obj.m_type==OBJ_PLANE_L && obj.m_pos.x<-200) ||
+			   (obj.m_type==OBJ_PLANE_R && obj.m_pos.x>440+240) ||
 			   (lyBase < obj.m_pos.y - JUMP_START && !obj.m_isAddObj)){
-				if(obj.m_type == 5){
-					obj.m_type = 6;
+				if(obj.m_type == OBJ_PLANE_L){
+					obj.m_type = OBJ_PLANE_R;
 					obj.m_pos.x = -200;
 					obj.m_move.x = 100+rnd(30);
 					obj.m_move.y = -20-rnd(8);
-				}else if(obj.m_type == 6){
-					obj.m_type = 5;
+				}else if(obj.m_type == OBJ_PLANE_R){
+					obj.m_type = OBJ_PLANE_L;
 					obj.m_pos.x = 440+240;
 					obj.m_move.x = -100-rnd(30);
 					obj.m_move.y = 20+rnd(8);
@@ -2091,9 +2091,9 @@ public class p_game : MonoBehaviour {
 		py = py + rnd(21)-10;
 		int typ = 0;
 		if(objNum >= 10){
-			typ = 10+rnd(6);
+			typ = OBJ_STAR+rnd(6);
 		}else if(rnd(objNum) > 2){
-			typ = 7+rnd(3);
+			typ = OBJ_RAINBOW+rnd(3);
 		}else{
 			typ = rnd(5);
 		}
@@ -2103,11 +2103,11 @@ public class p_game : MonoBehaviour {
 	}
 	
 	static void addPlane(){
-		int n = 5+rnd(2);
+		int n = OBJ_PLANE_L+rnd(2);
 		int lyBase = (mode == MODE_HOPPING) ? (int)hopHight : landingY();
 		int pY = lyBase-60-rnd(120);
 		Obj obj = new Obj(n,new Vector2(0,pY));
-		if(n==5){
+		if(n==OBJ_PLANE_L){
 			obj.m_pos.x = 440+240;
 			obj.m_move.x = -100-rnd(30);
 			obj.m_move.y = 20+rnd(8);
@@ -2166,7 +2166,7 @@ public class p_game : MonoBehaviour {
 		if(mode == MODE_HOPPING){
 			int py = -20;
 			drawTexture(TEX_LIN_HIGH,SCR_W/2,(int)(hopHilineY + py + cameraY),A_VCENTER_HCENTER,1f,1f);
-			drawTexture(TEX_LIN_DEAD,SCR_W/2,(int)(450 + py + cameraY),A_VCENTER_HCENTER,1f,1f);
+			drawTexture(TEX_LIN_DEAD,SCR_W/2,(int)(HOPMAX_Y + py + cameraY),A_VCENTER_HCENTER,1f,1f);
 		}
 		
 		
@@ -2324,7 +2324,7 @@ public class p_game : MonoBehaviour {
 			m_pos = pos;
 			m_face = 0;
 			m_dir = 1 + rnd(3);
-			if(m_dir==1){
+			if(m_dir==DIR_U){
 				m_dir = DIR_D;
 			}
 			m_offX = 0;
