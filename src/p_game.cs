@@ -562,12 +562,12 @@ public class p_game : MonoBehaviour {
 				setRecord(DATA_LANG, 1);
 			}
 			setRecord(DATA_VIB, 1);
-			setRecord(DATA_HISCORE, TEX_SGN_RSLT);
+			setRecord(DATA_HISCORE, 50);
 			gameSave();
 		}
 
 		if(getRecord(DATA_HIHOP) == 0){
-			setRecord(DATA_HIHOP, TEX_SGN_RSLT);
+			setRecord(DATA_HIHOP, 50);
 			gameSave();
 		}
 		
@@ -581,7 +581,7 @@ public class p_game : MonoBehaviour {
 		s_btn[BTN_BACK] =  new Btn( TEX_BTN_BACK,  SE_BTN_CANCEL, BACK_X-40, BACK_Y+Util.FIT_Y, Btn.BA_CHANGESCENE, SCENE_MENU);
 		s_btn[BTN_START] =  new Btn( TEX_BTN_START, SE_BTN_OK, START_X, START_Y,   Btn.BA_CHANGESCENE, SCENE_PLAY);
 		s_btn[BTN_SLCTLV] =  new Btn( TEX_BTN_SLCTLV, SE_BTN_OK, START_X, ASK_Y,   Btn.BA_CHANGESCENE, SCENE_SLCTLV);
-		s_btn[BTN_HOPPING] =  new Btn( TEX_BTN_HOPPING, SE_BTN_OK, START_X, SCENE_PLAY,   Btn.BA_CHANGESCENE, SCENE_PLAY);
+		s_btn[BTN_HOPPING] =  new Btn( TEX_BTN_HOPPING, SE_BTN_OK, START_X, 510,   Btn.BA_CHANGESCENE, SCENE_PLAY);
 		s_btn[BTN_PLAY] =  new Btn( TEX_BTN_PLAY, SE_BTN_OK, START_X, BACK_Y+Util.FIT_Y,   Btn.BA_CHANGESCENE, SCENE_PLAY);
 		s_btn[BTN_LANG] =  new Btn( TEX_BTN_LANG_E, SE_BTN_LANG, LANG_X, LANG_Y+Util.FIT_Y,   Btn.BA_SWITCH, -1);
 		s_btn[BTN_LANG].m_isSwitchOn = (getRecord (DATA_LANG) != 0);
@@ -1263,7 +1263,7 @@ public class p_game : MonoBehaviour {
 		}
 
 		int cyt = ny;
-		int cx2 = (int)(60-(Mathf.Sin(s_updateCnt*5)*TIME_TOAST_L3));
+		int cx2 = (int)(60-(Mathf.Sin(s_updateCnt*5)*15));
 		isFlipX = true;
 		drawTexture(TEX_ARROW,cx2,cyt, A_VCENTER_HCENTER,1f,1f,0,0,108,70);
 		isFlipX = false;
@@ -2201,7 +2201,7 @@ public class p_game : MonoBehaviour {
 		}
 		
 		if(mode == MODE_HOPPING){
-			int ss = ENDPLAY_X;
+			int sx = 360;
 			int sy = 50-Util.FIT_Y;
 			int h = hgt2num(hopHight);
 			bool mh = false;
@@ -2212,7 +2212,7 @@ public class p_game : MonoBehaviour {
 				mh = true;
 			}
 			
-			drawTexture(TEX_SGN_HOPPING, ss, sy, A_VCENTER_HCENTER,1f,1f);
+			drawTexture(TEX_SGN_HOPPING, sx, sy, A_VCENTER_HCENTER,1f,1f);
 			drawNumber(h*12,SIZE_L,-120,sy,false,12);
 			if(mh){
 				drawTexture(TEX_SGN_HISCORE,60,sy,A_CENTER,1f,1f);
