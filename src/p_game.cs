@@ -1629,7 +1629,7 @@ public class p_game : MonoBehaviour {
 						jumpPow = JUMP_START;
 					}
 					crtBlk.m_isOnThePan = false;
-					if(Util.dist(ADDBLK_X,(int)flypan.x) < 5 && !isLast && crtBlk.m_toast < 6){
+					if(Util.dist(ADDBLK_X,(int)flypan.x) < 5 && !isLast && crtBlk.m_toast < TIME_TOAST_L1){
 						crtBlk.m_isBestJump = true;
 						jumpPow *= 1.2f;
 						if(!isLast){
@@ -1824,7 +1824,7 @@ public class p_game : MonoBehaviour {
 			}else{
 				for(int i=0;i<2;i++){
 					if(challengeDrawCnt[i] > 0){
-						if(challengeDrawCnt[i] >= 1.5f){
+						if(challengeDrawCnt[i] >= TIME_CHECK){
 							playSE(SE_CHECK);
 						}
 						challengeDrawCnt[i] -= gameDeltaTime(); 
