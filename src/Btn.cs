@@ -183,7 +183,7 @@ public class Btn
         draw(m_texId, m_posX, m_posY, m_scale);
     }
     // 拡大率指定で表示
-    public void drawScalse(float scale)
+    public void drawScale(float scale)
     {
         draw(m_texId, m_posX, m_posY, scale);
     }

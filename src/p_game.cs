@@ -337,7 +337,7 @@ public class p_game : MonoBehaviour {
 	static float playCnt;
 	static float jumpPow;
 	static float hopPow;
-	static float hopHight;
+	static float hopHeight;
 	static int hopInput;
 	static int hopHilineY;
 	static float landingBaseX;
@@ -379,7 +379,7 @@ public class p_game : MonoBehaviour {
 
 	static bool isFastPaint = false;
 	static bool isRequestInterstitial = false;
-	static bool isJglTiket = false;
+	static bool isJglTicket = false;
 
 	void Awake () {
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
@@ -661,7 +661,7 @@ public class p_game : MonoBehaviour {
 	}
 	
 	static void init_menu(){
-		isJglTiket = true;
+		isJglTicket = true;
 	}
 
 	static void update_menu() {
@@ -672,9 +672,9 @@ public class p_game : MonoBehaviour {
 		}
 		
 		if (isFastPaint) {
-			if(isJglTiket){
+			if(isJglTicket){
 				playSE(SE_TITLECALL);
-				isJglTiket = false;
+				isJglTicket = false;
 			}else if (s_updateCnt > 2f) {
 				playBGM(BGM_TITLE, true);
 			}
@@ -712,7 +712,7 @@ public class p_game : MonoBehaviour {
 		int ly = 50-Util.FIT_Y;
 		drawTexture(TEX_SGN_HISCORE,lx,ly,A_CENTER,1f,1f);
 		int hi = getRecord(DATA_HISCORE);
-		drawNumberLift(hi,SIZE_L,lx+30,ly,1f);
+		drawNumberLeft(hi,SIZE_L,lx+30,ly,1f);
 
 		drawTexture(TEX_TITLE, SCR_W/2, 180, A_CENTER, 1f, 1f);
 
@@ -880,7 +880,7 @@ public class p_game : MonoBehaviour {
 		PlayerPrefs.Save();
 	}
 
-	private static void gameLord()
+	private static void gameLoad()
 	{
 	}
 
@@ -1189,7 +1189,7 @@ public class p_game : MonoBehaviour {
 		}
 	}
 
-	static private void drawNumberLift (int num, int size, int drawX, int drawY, float drawA) {
+	static private void drawNumberLeft (int num, int size, int drawX, int drawY, float drawA) {
 		// 数値表示
 		int texId = TEX_NUM_S + size;
 		int crtSliceW = (size == SIZE_S) ? texImg [texId].width / 10 : texImg [texId].width / 11;
@@ -1247,7 +1247,7 @@ public class p_game : MonoBehaviour {
 			drawAnime(TEX_SGN_AIM, 140+(cx*i),525, A_VCENTER_HCENTER,1f,1f,7
 			          ,CLEAR_NUM[lv,1+i*2]);
 			if(CLEAR_NUM[lv,2+i*2] > 0){
-				drawNumberLift(CLEAR_NUM[lv,2+i*2],SIZE_S,175+(cx*i),525,1f);
+				drawNumberLeft(CLEAR_NUM[lv,2+i*2],SIZE_S,175+(cx*i),525,1f);
 			}
 
 		}
@@ -1270,7 +1270,7 @@ public class p_game : MonoBehaviour {
 		drawTexture(TEX_ARROW,SCR_W-cx2,cyt, A_VCENTER_HCENTER,1f,1f);
 		
 		if(Btn.s_lockBtn == -1){
-			s_btn[BTN_PLAY].drawScalse(s_updateScale);
+			s_btn[BTN_PLAY].drawScale(s_updateScale);
 		}else{
 			s_btn[BTN_PLAY].draw ();
 		}
@@ -1345,10 +1345,10 @@ public class p_game : MonoBehaviour {
 		for (int i = 0; i < 10; i++) {
 			addObj ();
 		}
-		isJglTiket = true;
+		isJglTicket = true;
 		if(mode == MODE_HOPPING){
 			justDrawCnt = -1f;
-			hopHight = LANDING_Y;
+			hopHeight = LANDING_Y;
 			hopInput =0;
 			hopHilineY = num2hgt(getRecord(DATA_HIHOP)); 
 		}
@@ -1377,9 +1377,9 @@ public class p_game : MonoBehaviour {
 		}
 		switch(playState){
 		case PS_READY:
-			if(isJglTiket){
+			if(isJglTicket){
 				playSE(SE_READY);
-				isJglTiket = false;
+				isJglTicket = false;
 			}
 			if (playCnt > 2f) {
 				playState = PS_FREE;
@@ -1411,8 +1411,8 @@ public class p_game : MonoBehaviour {
 				flypan.y = HOPMAX_Y;
 			}
 			
-			if(hopHight > crtBlk.m_pos.y){
-				hopHight = crtBlk.m_pos.y;
+			if(hopHeight > crtBlk.m_pos.y){
+				hopHeight = crtBlk.m_pos.y;
 			}
 			
 			float speed = JUSTMOVE_SPEED;
@@ -1422,10 +1422,10 @@ public class p_game : MonoBehaviour {
 				cameraY = 0;
 			}
 			if(jumpPow < 0){
-				if(hopHilineY> hopHight){
-					int ss = hgt2num(hopHight);
-					if(ss >= getRecord(DATA_HIHOP)){
-						setRecord(DATA_HIHOP,ss);
+				if(hopHilineY> hopHeight){
+					int num = hgt2num(hopHeight);
+					if(num >= getRecord(DATA_HIHOP)){
+						setRecord(DATA_HIHOP,num);
 						hopHilineY = num2hgt(getRecord(DATA_HIHOP)); 
 					}
 				}
@@ -1446,9 +1446,9 @@ public class p_game : MonoBehaviour {
 						crtBlk.m_pos.y = flypan.y;
 						playCnt = 0;
 						playState = PS_LANDING;
-						int sss = hgt2num(hopHight);
+						int num = hgt2num(hopHeight);
 						
-						if(30 < sss && sss < 70 && rnd(2)== 0){
+						if(30 < num && num < 70 && rnd(2)== 0){
 							addPlane();
 						}
 					}
@@ -1508,9 +1508,9 @@ public class p_game : MonoBehaviour {
 			crtBlk.m_pos.x += 120 * gameDeltaTime();	
 			crtBlk.m_pos.y -= jumpPow * gameDeltaTime();
 			jumpPow -= JUMP_GRAVITY * gameDeltaTime();
-			if(isJglTiket && playCnt > 2f){
+			if(isJglTicket && playCnt > 2f){
 				playSE(JGL_GAMEOVER);
-				isJglTiket = false;
+				isJglTicket = false;
 			}
 			if (playCnt > 2f && isTouchEventCenter(TOUCH_TRIGGER,SCR_W/2,SCR_H/2,SCR_W,SCR_H)) {
 				isRequestInterstitial = true;
@@ -1529,7 +1529,7 @@ public class p_game : MonoBehaviour {
 		stopBGM ();
 		playSE(SE_GAMEOVER);
 		gameSave();
-		isJglTiket = true;
+		isJglTicket = true;
 		jumpPow = 600;
 		crtBlk.m_face = FACE_CRY;
 	}
@@ -1575,9 +1575,9 @@ public class p_game : MonoBehaviour {
 		}
 		switch(playState){
 		case PS_READY:
-			if(isJglTiket){
+			if(isJglTicket){
 				playSE(SE_READY);
-				isJglTiket = false;
+				isJglTicket = false;
 			}
 			if (playCnt > 2f) {
 				playState = PS_FREE;
@@ -1660,17 +1660,17 @@ public class p_game : MonoBehaviour {
 			
 			if(jumpPow < 0 && crtBlk.m_pos.y > landingY()){
 				flypanA = 0;
-				int xx = Util.dist((int)crtBlk.m_pos.x,(int)landingBaseX);
-				if(xx < 36 + 18){
+				int gap = Util.dist((int)crtBlk.m_pos.x,(int)landingBaseX);
+				if(gap < 36 + 18){
 					crtBlk.m_isBestJump = false;
 					crtBlk.m_pos.y = landingY();
-					if(xx <= 5){
+					if(gap <= 5){
 						rsltJst++;
 						justDrawCnt = TIME_JUST;
 						setVibrate(TIME_VIB);
 						crtBlk.m_face = FACE_SMILE;
 						playSE(SE_ON);
-					}else if(xx > 36){
+					}else if(gap > 36){
 						crtBlk.m_face = FACE_OUCH;
 						playSE(SE_GIRI);
 					}else{
@@ -1697,7 +1697,7 @@ public class p_game : MonoBehaviour {
 					if(gotoY <= 0){
 						gotoY = 0;
 					}
-				}else if(xx < 36+36+36){
+				}else if(gap < 36+36+36){
 					jumpPow = 0;
 					crtBlk.m_isBestJump = false;
 					crtBlk.m_pos.y = landingY();
@@ -1771,7 +1771,7 @@ public class p_game : MonoBehaviour {
 					playCnt = 0;
 					stopBGM();
 					playSE(SE_GAMEOVER);
-					isJglTiket = true;
+					isJglTicket = true;
 				}				
 			}
 			break;
@@ -1792,15 +1792,15 @@ public class p_game : MonoBehaviour {
 					crtBlk = null;
 					stopBGM();
 					playSE(SE_GAMEOVER);
-					isJglTiket = true;
+					isJglTicket = true;
 				}
 			}
 			break;
 		case PS_GAMEOVER:
 			lastCameraMove();
-			if(isJglTiket && playCnt > 2f){
+			if(isJglTicket && playCnt > 2f){
 				playSE(JGL_GAMEOVER);
-				isJglTiket = false;
+				isJglTicket = false;
 			}
 			if (playCnt > 2f && isTouchEventCenter(TOUCH_TRIGGER,SCR_W/2,SCR_H/2,SCR_W,SCR_H)) {
 				if(mode == MODE_ENDLESS){
@@ -2061,7 +2061,7 @@ public class p_game : MonoBehaviour {
 			Obj obj = lstObj[ii];
 			obj.update();
 			
-			int lyBase = (mode == MODE_HOPPING) ? (int)hopHight : landingY();
+			int lyBase = (mode == MODE_HOPPING) ? (int)hopHeight : landingY();
 			if((obj.m_type==OBJ_PLANE_L && obj.m_pos.x<-200) ||
 			   (obj.m_type==OBJ_PLANE_R && obj.m_pos.x>440+240) ||
 			   (lyBase < obj.m_pos.y - JUMP_START && !obj.m_isAddObj)){
@@ -2104,7 +2104,7 @@ public class p_game : MonoBehaviour {
 	
 	static void addPlane(){
 		int n = OBJ_PLANE_L+rnd(2);
-		int lyBase = (mode == MODE_HOPPING) ? (int)hopHight : landingY();
+		int lyBase = (mode == MODE_HOPPING) ? (int)hopHeight : landingY();
 		int pY = lyBase-60-rnd(120);
 		Obj obj = new Obj(n,new Vector2(0,pY));
 		if(n==OBJ_PLANE_L){
@@ -2203,7 +2203,7 @@ public class p_game : MonoBehaviour {
 		if(mode == MODE_HOPPING){
 			int sx = 360;
 			int sy = 50-Util.FIT_Y;
-			int h = hgt2num(hopHight);
+			int h = hgt2num(hopHeight);
 			bool mh = false;
 			if(h >= getRecord(DATA_HIHOP) && playCnt%1 < 0.5f){
 				mh = true;
@@ -2229,7 +2229,7 @@ public class p_game : MonoBehaviour {
 				drawNumber(CLEAR_NUM[lv,0],SIZE_L,220,ly,false,3);
 				drawAnime(TEX_NUM_L,205,ly,A_CENTER,1f,1f,11,10);
 			}
-			drawNumberLift(h,SIZE_L,lx+30,ly,1f);
+			drawNumberLeft(h,SIZE_L,lx+30,ly,1f);
 			
 			int tx = 380;
 			int ty = 50-Util.FIT_Y;
@@ -2290,7 +2290,7 @@ public class p_game : MonoBehaviour {
 				drawAnime(TEX_SGN_AIM, 140+(cx*i),525, A_VCENTER_HCENTER,1f,1f,7
 				          ,CLEAR_NUM[lv,1+i*2]);
 				if(CLEAR_NUM[lv,2+i*2] > 0){
-					drawNumberLift(CLEAR_NUM[lv,2+i*2],SIZE_S,175+(cx*i),525,1f);
+					drawNumberLeft(CLEAR_NUM[lv,2+i*2],SIZE_S,175+(cx*i),525,1f);
 				}
 				
 			}
