@@ -197,8 +197,7 @@ public class Btn
         {
             return;
         }
-        float scale = m_scale;
-        p_game.drawTexture(texId, m_posX, m_posY, 0, scale, 1.0f, srcX, srcY, w, h);
+        p_game.drawTexture(texId, m_posX, m_posY, p_game.A_CENTER, m_scale, 1.0f, srcX, srcY, w, h);
     }
 
     // テクスチャ指定で描画

@@ -1044,7 +1044,7 @@ public class p_game : MonoBehaviour {
 	public static bool isTouchEventDist (int eventType, Vector2 pos, float dist) {
 		return (
 				isTouchEvent (eventType) &&
-				Vector2.Distance(new Vector2 ((float)Util.touchPosX,(float)Util.touchPosY),pos) <= dist);
+				Vector2.Distance(new Vector2 (Util.touchPosX,Util.touchPosY),pos) <= dist);
 	}
 
 
@@ -1240,8 +1240,7 @@ public class p_game : MonoBehaviour {
 		for(int i=0;i<2;i++){
 			drawTexture(TEX_CBOX, 70+(cx*i),525, A_VCENTER_HCENTER,1f,1f);
 			if(getRecord(DATA_CLEAR + lv * 3 + 1 + i) > 0){
-				int n = 4;
-				drawAnime(TEX_ANM_CHECK, 70+(cx*i),525, A_VCENTER_HCENTER,1f,1f,5,n);
+				drawAnime(TEX_ANM_CHECK, 70+(cx*i),525, A_VCENTER_HCENTER,1f,1f,5,4);
 			}
 
 			drawAnime(TEX_SGN_AIM, 140+(cx*i),525, A_VCENTER_HCENTER,1f,1f,7
@@ -1262,12 +1261,11 @@ public class p_game : MonoBehaviour {
 			drawTexture(TEX_SGN_CLEARMARK, SCR_W / 2, START_Y, A_VCENTER_HCENTER,1f,1f);		
 		}
 
-		int cyt = ny;
 		int cx2 = (int)(60-(Mathf.Sin(s_updateCnt*5)*15));
 		isFlipX = true;
-		drawTexture(TEX_ARROW,cx2,cyt, A_VCENTER_HCENTER,1f,1f,0,0,108,70);
+		drawTexture(TEX_ARROW,cx2,ny, A_VCENTER_HCENTER,1f,1f,0,0,108,70);
 		isFlipX = false;
-		drawTexture(TEX_ARROW,SCR_W-cx2,cyt, A_VCENTER_HCENTER,1f,1f);
+		drawTexture(TEX_ARROW,SCR_W-cx2,ny, A_VCENTER_HCENTER,1f,1f);
 		
 		if(Btn.s_lockBtn == -1){
 			s_btn[BTN_PLAY].drawScale(s_updateScale);
@@ -1360,8 +1358,7 @@ public class p_game : MonoBehaviour {
 		return n;
 	}
 	private static int num2hgt(int num){
-		int ret = LANDING_Y-(num*BLK_H);
-		return ret;
+		return LANDING_Y-(num*BLK_H);
 	}
 	
 	private static void update_hopping(){
@@ -1415,9 +1412,8 @@ public class p_game : MonoBehaviour {
 				hopHeight = crtBlk.m_pos.y;
 			}
 			
-			float speed = JUSTMOVE_SPEED;
 			gotoY = -crtBlk.m_pos.y + 300;
-			cameraY = moveA2B (gotoY, cameraY, speed * gameDeltaTime(), 110f);
+			cameraY = moveA2B (gotoY, cameraY, JUSTMOVE_SPEED * gameDeltaTime(), 110f);
 			if(cameraY < 0){
 				cameraY = 0;
 			}
@@ -2295,8 +2291,7 @@ public class p_game : MonoBehaviour {
 				
 			}
 			
-			float re = s_updateScale;
-			drawTexture(TEX_SGN_CLEAR, SCR_W/2, 240,A_VCENTER_HCENTER,re,1f);
+			drawTexture(TEX_SGN_CLEAR, SCR_W/2, 240,A_VCENTER_HCENTER,s_updateScale,1f);
 		}else if(isLast && crtBlk != null && crtBlk.m_updateCnt < TIME_TOPPINGWAIT && playState == PS_FREE){
 			drawTexture(TEX_SGN_TOPPING, SCR_W/2, 240,A_VCENTER_HCENTER,1f,1f);
 		}
