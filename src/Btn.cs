@@ -62,8 +62,8 @@ public class Btn
         // 0.
         if (texId == INVISIBLE)
         {
-            m_w = 480;
-            m_h = 800;
+            m_w = p_game.SCR_W;
+            m_h = p_game.SCR_H;
         }
         else if (p_game.gameImg(texId) != null)
         {
@@ -217,7 +217,7 @@ public class Btn
             // off and 11 when on.
             texId++;
         }
-        p_game.drawTexture(texId, x, y, 0, scale, 1.0f);
+        p_game.drawTexture(texId, x, y, p_game.A_CENTER, scale, 1.0f);
     }
 
 }
