@@ -2317,7 +2317,7 @@ public class p_game : MonoBehaviour {
 		
 		public Blk (Vector2 pos) {
 			m_pos = pos;
-			m_face = 0;
+			m_face = FACE_NORMAL;
 			m_dir = 1 + rnd(3);
 			if(m_dir==DIR_U){
 				m_dir = DIR_D;
