@@ -73,12 +73,12 @@ public class Play {
 
 	// Centre of the first draw of a texture, or NaN.
 	public static float x (string texture) {
-		GUI.Draw d = GUI.draws.FirstOrDefault(d => d.texture == texture);
+		GUI.Draw d = drawn(texture).FirstOrDefault();
 		return d == null ? float.NaN : d.rect.x + d.rect.width / 2;
 	}
 
 	public static float y (string texture) {
-		GUI.Draw d = GUI.draws.FirstOrDefault(d => d.texture == texture);
+		GUI.Draw d = drawn(texture).FirstOrDefault();
 		return d == null ? float.NaN : d.rect.y + d.rect.height / 2;
 	}
 
